@@ -50,7 +50,7 @@ namespace FormatStudio
         private static readonly Regex SentenceEnd = new Regex(@"[。！？；：!?;:”""』」）)】.]$", O);
         private static readonly Regex ZeroWidth = new Regex(@"[\u200b\u200c\u200d\ufeff]", O);
 
-        private static bool IsCjkBoundary(char ch)
+        internal static bool IsCjkBoundary(char ch)
         {
             return Cjk.IsMatch(ch.ToString());
         }

@@ -390,7 +390,7 @@ namespace FormatStudio
                 statusLabel.Text = "先粘贴全文，再选择格式或填写场景，然后点「生成 Word 文档」并选择保存位置。";
                 return;
             }
-            ResolvedPreset resolved = Engine.Resolve(CurrentPresetId(), scenarioBox.Text);
+            ResolvedPreset resolved = Presets.Resolve(CurrentPresetId(), scenarioBox.Text);
             // An unmatched scenario adds a note that the general format is being used.
             string matchedText = resolved.Matched ? "" : "（未识别场景，用通用格式）";
             statusLabel.ForeColor = Ink;
@@ -411,7 +411,7 @@ namespace FormatStudio
 
             try
             {
-                ResolvedPreset resolved = Engine.Resolve(CurrentPresetId(), scenarioBox.Text);
+                ResolvedPreset resolved = Presets.Resolve(CurrentPresetId(), scenarioBox.Text);
                 int corrections;
                 // Compose runs before the save dialog so the suggested file name can come from the
                 // composed document. Cancelling the dialog therefore writes nothing.

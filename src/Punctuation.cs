@@ -23,7 +23,7 @@ namespace FormatStudio
         /// line as a heading rather than as a sentence ending in 。.
         /// </summary>
         private static readonly Regex Marker = new Regex(@"^[ \t]*[一二三四五六七八九十百]{1,3}\.", RegexOptions.Multiline | O);
-        private static readonly Regex Url = new Regex(@"(?:https?://|www\.)[A-Za-z0-9\-._~:/?#@!$&*+=%]+", O);
+        private static readonly Regex Url = new Regex(@"(?:https?://|www\.)[^\s，。；：！？、“”（）]+", O);
         private static readonly Regex Parens = new Regex(@"\(([^()\n]*)\)", O);
         private static readonly Regex DoubleQuoted = new Regex("\"([^\"\\n]*)\"", O);
         private static readonly Regex SingleQuoted = new Regex(@"'([^'\n]*)'", O);

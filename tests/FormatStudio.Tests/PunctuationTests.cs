@@ -14,7 +14,7 @@ public class PunctuationTests
     [Fact]
     public void English_numbers_and_addresses_stay()
     {
-        const string text = "Hello, world (really). 圆周率3.14，共1,000人，时间10:30，见 http://www.example.com/a?b=1 与www.gov.cn。";
+        const string text = "Hello, world (really). 圆周率3.14，共1,000人，时间10:30，见 https://baike.example.com/item/排版(印刷)?from=搜索 与www.gov.cn。";
         PunctuationResult result = Punctuation.Normalize(text, true);
         Assert.Equal(text, result.Text);
         Assert.Equal(0, result.Count);

@@ -12,7 +12,7 @@ namespace FormatStudio
         public static LayoutDoc Compose(string text, string presetId, string scenario, string title, FormatOptions options, out int corrections)
         {
             Preset preset = Presets.Resolve(presetId, scenario).Preset;
-            string source = text ?? "";
+            string source = text;
             corrections = 0;
             if (options.Punctuation)
             {
@@ -75,7 +75,7 @@ namespace FormatStudio
         /// </summary>
         public static string SuggestedFileName(LayoutDoc doc)
         {
-            string name = Regex.Replace(doc.Title ?? "", @"[\\/:*?""<>|\x00-\x1f]", "").Trim();
+            string name = Regex.Replace(doc.Title, @"[\\/:*?""<>|\x00-\x1f]", "").Trim();
             if (name.Length == 0)
             {
                 name = "排版文档";

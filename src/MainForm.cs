@@ -124,6 +124,7 @@ namespace FormatStudio
                 presetBox.Items.Add(Presets.All[i].Name);
             }
             presetBox.SelectedIndex = 0;
+            presetBox.SelectedIndexChanged += (sender, e) => ScheduleStatus();
 
             scenarioBox = new TextBox();
             scenarioBox.Dock = DockStyle.Fill;

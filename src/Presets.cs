@@ -243,11 +243,11 @@ namespace FormatStudio
             p.Styles["affiliation"] = StyleOps.Ov(body, s => { s.Align = "center"; s.After = 12; s.FirstLineChars = 0; });
             p.Styles["abstract"] = StyleOps.Ov(body, s => { s.FirstLineChars = 0; s.Before = 6; s.After = 6; s.Align = "both"; });
             p.Styles["keywords"] = StyleOps.Ov(body, s => { s.FirstLineChars = 0; s.After = 12; s.Align = "both"; });
-            p.Styles["h1"] = StyleOps.Ov(body, s => { s.Font.EastAsia = "黑体"; s.Font.Size = 16; s.Align = "center"; s.Before = 24; s.After = 18; s.FirstLineChars = 0; s.KeepNext = true; });
+            p.Styles["h1"] = StyleOps.Ov(body, s => { s.Font.EastAsia = "黑体"; s.Font.Size = 16; s.Align = "center"; s.Before = 24; s.After = 18; s.FirstLineChars = 0; s.KeepNext = true; s.PageBreakBefore = true; });
             p.Styles["h2"] = StyleOps.Ov(body, s => { s.Font.EastAsia = "黑体"; s.Font.Size = 14; s.Before = 12; s.After = 6; s.FirstLineChars = 0; s.KeepNext = true; });
             p.Styles["h3"] = StyleOps.Ov(body, s => { s.Font.EastAsia = "黑体"; s.Before = 8; s.After = 4; s.FirstLineChars = 0; s.KeepNext = true; });
             p.Styles["h4"] = StyleOps.Ov(body, s => { s.Font.Bold = true; s.FirstLineChars = 0; s.KeepNext = true; });
-            p.Styles["refHeading"] = StyleOps.Ov(body, s => { s.Font.EastAsia = "黑体"; s.Font.Size = 16; s.Align = "center"; s.Before = 18; s.After = 12; s.FirstLineChars = 0; s.KeepNext = true; });
+            p.Styles["refHeading"] = StyleOps.Ov(body, s => { s.Font.EastAsia = "黑体"; s.Font.Size = 16; s.Align = "center"; s.Before = 18; s.After = 12; s.FirstLineChars = 0; s.KeepNext = true; s.PageBreakBefore = true; });
             p.Styles["ref"] = StyleOps.Ov(body, s => { s.Font.Size = 10.5; s.LineValue = 300; s.FirstLineChars = 0; s.HangingChars = 2; s.LeftChars = 2; s.Align = "both"; });
             p.Styles["note"] = StyleOps.Ov(body, s => { s.Font.Size = 10.5; s.FirstLineChars = 0; });
             p.Footer = Foot(10.5, "plain");

@@ -50,5 +50,9 @@ public class DocxTests
         Assert.Contains("<w:p><w:r><w:br w:type=\"page\"/></w:r></w:p>", document);
         Assert.Contains("<w:ind w:left=\"360\" w:leftChars=\"200\" w:hanging=\"360\" w:hangingChars=\"200\"/>", document);
         Assert.Contains("<w:keepNext/>", document);
+        Assert.DoesNotContain("<w:pageBreakBefore/>", document);
+
+        string thesis = Part(Docx.Build(EngineTests.Compose(EngineTests.Thesis, "thesis", "", new FormatOptions())), "word/document.xml");
+        Assert.Equal(3, thesis.Split(new[] { "<w:pageBreakBefore/>" }, System.StringSplitOptions.None).Length - 1);
     }
 }

@@ -40,5 +40,7 @@ public class LayouterTests
         Assert.Equal(1, one);
         Assert.True(many > 5, "60 paragraphs of three full lines fill more than five pages: " + many);
         Assert.Equal(2, broken);
+        // 学位论文 starts each chapter and the references on a new page.
+        Assert.Equal(4, Layouter.EstimatePages(EngineTests.Compose(EngineTests.Thesis, "thesis", "", new FormatOptions())));
     }
 }

@@ -45,11 +45,13 @@ namespace FormatStudio
                 count += Pairs(chars, kept, SingleQuoted, source, '‘', '’', true);
             }
 
+            // Neighbours are read from the text as the pairs left it, so a '.' after a converted
+            // '）' ends a Chinese sentence, and the result does not depend on the order in which the
+            // single marks are changed.
+            source = new string(chars);
             for (int i = 0; i < chars.Length; i++)
             {
                 if (kept[i]) continue;
-                // Neighbours are read from the original text, so the result does not depend on the
-                // order in which marks are changed.
                 bool before = i > 0 && Parser.IsCjkBoundary(source[i - 1]);
                 bool after = i + 1 < source.Length && Parser.IsCjkBoundary(source[i + 1]);
                 int k = Half.IndexOf(chars[i]);

@@ -9,6 +9,8 @@ public class PunctuationTests
         PunctuationResult result = Punctuation.Normalize("第一,第二;注意:是吗?好!(备注)结束.\n下一行", false);
         Assert.Equal("第一，第二；注意：是吗？好！（备注）结束。\n下一行", result.Text);
         Assert.Equal(8, result.Count);
+        // A '.' after brackets that the same pass turned full-width ends the sentence too.
+        Assert.Equal("排版需求日益增长（见附录A）。本文的代码", Punctuation.Normalize("排版需求日益增长(见附录A).本文的代码", false).Text);
     }
 
     [Fact]

@@ -137,6 +137,8 @@ namespace FormatStudio
                 }
                 else
                 {
+                    // A quote's next line drops its marker; the block strips only the first one.
+                    if (Regex.IsMatch(prev, @"^[>＞]")) raw2 = Regex.Replace(raw2, @"^[>＞]\s*", "");
                     buf.Length = 0;
                     buf.Append(JoinLines(prev, raw2));
                 }

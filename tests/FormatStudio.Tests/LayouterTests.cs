@@ -27,6 +27,9 @@ public class LayouterTests
         var paper = Layouter.Describe(Parser.Parse("题目\n\n摘要：本文研究排版。\n\n参考文献\n\n[1] 某书").Blocks);
         Assert.Equal(new[] { "abstract", "摘要", "摘要：本文研究排版。" }, paper[1]);
         Assert.Equal("参考文献条目", paper[3][1]);
+
+        var quote = Layouter.Describe(Parser.Parse("题目\n\n> 引文第一行\n> 引文第二行。").Blocks);
+        Assert.Equal(new[] { "quote", "引用", "引文第一行引文第二行。" }, quote[1]);
     }
 
     [Fact]

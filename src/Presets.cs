@@ -135,9 +135,11 @@ namespace FormatStudio
             new ScenarioRule("paper", "论文", "期刊", "投稿", "摘要", "关键词", "参考文献", "学术", "文献综述", "研究"),
             new ScenarioRule("news", "新闻", "通讯", "报道", "采访", "稿件", "媒体", "宣传稿", "消息稿", "公众号"),
             new ScenarioRule("resume", "简历", "求职", "个人陈述", "自我介绍", "履历"),
+            // Ahead of the letter rule, whose "书" would otherwise take these.
+            new ScenarioRule("business", "计划书", "报告书"),
             new ScenarioRule("letter", "申请", "信函", "申请书", "感谢信", "邀请函", "致", "书"),
             new ScenarioRule("report", "总结", "汇报", "述职", "工作报告", "情况说明", "自查", "整改", "年度"),
-            new ScenarioRule("business", "方案", "商业", "计划书", "报告书", "策划", "可行性", "项目", "市场", "运营", "商业计划")
+            new ScenarioRule("business", "方案", "商业", "策划", "可行性", "项目", "市场", "运营", "商业计划")
         };
 
         // 默认样式继承 body，预设未定义时兜底

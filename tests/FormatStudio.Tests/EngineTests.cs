@@ -38,6 +38,15 @@ public class EngineTests
     }
 
     [Fact]
+    public void Scenario_line_picks_the_preset()
+    {
+        int corrections;
+        Assert.Equal("paper", Engine.Compose("正文一段。", "auto", "期刊论文投稿", "", new FormatOptions(), out corrections).Preset.Id);
+        Assert.Equal("business", Engine.Compose("正文一段。", "auto", "商业计划书", "", new FormatOptions(), out corrections).Preset.Id);
+        Assert.Equal("report", Engine.Compose("正文一段。", "auto", "", "", new FormatOptions(), out corrections).Preset.Id);
+    }
+
+    [Fact]
     public void Styles_are_copies_of_the_preset()
     {
         LayoutDoc doc = Compose("标题\n\n正文一段。", "paper", "", new FormatOptions());

@@ -533,6 +533,8 @@ namespace FormatStudio
             }
             form.Controls.Add(list);
             form.ShowDialog(this);
+            // A form shown with ShowDialog is only hidden when closed.
+            form.Dispose();
         }
 
         private void OnOpenFile(object sender, EventArgs e)

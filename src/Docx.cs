@@ -77,7 +77,7 @@ namespace FormatStudio
                 if (s.PageBreakBefore) x.Append("<w:pageBreakBefore/>");
                 if (s.BorderBottom) x.Append("<w:pBdr><w:bottom w:val=\"single\" w:sz=\"6\" w:space=\"1\" w:color=\"auto\"/></w:pBdr>");
                 x.AppendFormat("<w:spacing w:before=\"{0}\" w:after=\"{1}\" w:line=\"{2}\" w:lineRule=\"{3}\"/>",
-                    U.Tw(s.Before), U.Tw(s.After), (int)Math.Round(s.LineValue), s.LineExact ? "exact" : "auto");
+                    Units.Tw(s.Before), Units.Tw(s.After), (int)Math.Round(s.LineValue), s.LineExact ? "exact" : "auto");
                 x.Append("<w:ind");
                 Indent(x, "left", s.LeftChars, s.Font.Size);
                 Indent(x, "right", s.RightChars, s.Font.Size);
@@ -121,7 +121,7 @@ namespace FormatStudio
         {
             return string.Format("<w:rFonts w:ascii=\"{0}\" w:hAnsi=\"{0}\" w:eastAsia=\"{1}\"/>{2}{3}<w:sz w:val=\"{4}\"/><w:szCs w:val=\"{4}\"/>",
                 SecurityElement.Escape(font.Latin), SecurityElement.Escape(font.EastAsia),
-                bold ? "<w:b/>" : "", font.Italic ? "<w:i/>" : "", U.HalfPt(font.Size));
+                bold ? "<w:b/>" : "", font.Italic ? "<w:i/>" : "", Units.HalfPt(font.Size));
         }
 
         /// <summary>

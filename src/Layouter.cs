@@ -83,7 +83,7 @@ namespace FormatStudio
                     ems += Parser.IsCjkBoundary(ch) ? 1 : 0.5;
                 }
                 int lines = Math.Max(1, (int)Math.Ceiling(ems * em / (pageWidth - (style.LeftChars + style.RightChars) * em)));
-                used += U.Tw(style.Before);
+                used += Units.Tw(style.Before);
                 for (int i = 0; i < lines; i++)
                 {
                     if (used > 0 && used + lineHeight > pageHeight)
@@ -93,7 +93,7 @@ namespace FormatStudio
                     }
                     used += lineHeight;
                 }
-                used += U.Tw(style.After);
+                used += Units.Tw(style.After);
             }
             return pages;
         }

@@ -9,7 +9,7 @@ namespace FormatStudio
     /// 这里集中一次性换成 Word 内部使用的「缇」「半磅」，避免各处自己换算导致错位。
     /// 1 毫米 = 1440 / 25.4 = 56.69 缇（Twip），1 磅 = 20 缇。
     /// </summary>
-    internal static class U
+    internal static class Units
     {
         public const double TwipsPerMm = 1440.0 / 25.4;
 
@@ -113,8 +113,8 @@ namespace FormatStudio
         /// <summary>
         /// The page defaults to A4, which is 11906 × 16838 twips after rounding.
         /// </summary>
-        public int PageWidth = U.Mm(210);
-        public int PageHeight = U.Mm(297);
+        public int PageWidth = Units.Mm(210);
+        public int PageHeight = Units.Mm(297);
         public int MarginTop;
         public int MarginBottom;
         public int MarginLeft;

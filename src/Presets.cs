@@ -179,7 +179,7 @@ namespace FormatStudio
             return new Preset
             {
                 Id = id, Name = name, Short = shortName, Family = family, Summary = summary,
-                PageWidth = U.Mm(210), PageHeight = U.Mm(297)
+                PageWidth = Units.Mm(210), PageHeight = Units.Mm(297)
             };
         }
 
@@ -188,10 +188,10 @@ namespace FormatStudio
         /// </summary>
         static void Page(Preset preset, double top, double bottom, double left, double right)
         {
-            preset.MarginTop = U.Mm(top);
-            preset.MarginBottom = U.Mm(bottom);
-            preset.MarginLeft = U.Mm(left);
-            preset.MarginRight = U.Mm(right);
+            preset.MarginTop = Units.Mm(top);
+            preset.MarginBottom = Units.Mm(bottom);
+            preset.MarginLeft = Units.Mm(left);
+            preset.MarginRight = Units.Mm(right);
         }
 
         /// <summary>
@@ -265,7 +265,7 @@ namespace FormatStudio
             Page(p, 37, 35, 28, 26);
             // 16 pt (三号) with a 28-point line value, the fixed 28 磅 spacing from the summary. This
             // is the only preset that passes true as the third argument.
-            PStyle body = StyleOps.Make("仿宋_GB2312", 16, true, U.Tw(28), 2);
+            PStyle body = StyleOps.Make("仿宋_GB2312", 16, true, Units.Tw(28), 2);
             p.Body = body;
             p.Styles["docnum"] = StyleOps.Ov(body, s => { s.Align = "center"; s.FirstLineChars = 0; });
             p.Styles["title"] = StyleOps.Ov(body, s => { s.Font.EastAsia = "方正小标宋简体"; s.Font.Size = 22; s.Align = "center"; s.After = 28; s.FirstLineChars = 0; s.KeepNext = true; });

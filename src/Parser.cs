@@ -99,30 +99,30 @@ namespace FormatStudio
 
             for (int i = 0; i < lines.Length; i++)
             {
-                string raw2 = CleanLine(lines[i]);
+                string line = CleanLine(lines[i]);
                 // A blank line always closes the current paragraph.
-                if (raw2.Trim().Length == 0)
+                if (line.Trim().Length == 0)
                 {
                     if (buf.ToString().Trim().Length > 0) result.Add(buf.ToString().Trim());
                     buf.Length = 0;
                     bufStart = true;
                     continue;
                 }
-                bool structureLine = MdHeading.IsMatch(raw2) || PageBreak.IsMatch(raw2)
-                    || Bullet.IsMatch(raw2) || AbstractLine.IsMatch(raw2)
-                    || KeywordsLine.IsMatch(raw2) || RefHeading.IsMatch(raw2) || RefItem.IsMatch(raw2);
+                bool structureLine = MdHeading.IsMatch(line) || PageBreak.IsMatch(line)
+                    || Bullet.IsMatch(line) || AbstractLine.IsMatch(line)
+                    || KeywordsLine.IsMatch(line) || RefHeading.IsMatch(line) || RefItem.IsMatch(line);
                 // Structure lines are flushed and emitted alone, never joined with neighbours.
                 if (structureLine)
                 {
                     if (buf.ToString().Trim().Length > 0) result.Add(buf.ToString().Trim());
                     buf.Length = 0;
-                    result.Add(raw2.Trim());
+                    result.Add(line.Trim());
                     bufStart = true;
                     continue;
                 }
                 if (buf.Length == 0)
                 {
-                    buf.Append(raw2);
+                    buf.Append(line);
                     bufStart = false;
                     continue;
                 }
@@ -133,14 +133,14 @@ namespace FormatStudio
                 {
                     result.Add(prev.Trim());
                     buf.Length = 0;
-                    buf.Append(raw2);
+                    buf.Append(line);
                 }
                 else
                 {
                     // A quote's next line drops its marker; the block strips only the first one.
-                    if (Regex.IsMatch(prev, @"^[>＞]")) raw2 = Regex.Replace(raw2, @"^[>＞]\s*", "");
+                    if (Regex.IsMatch(prev, @"^[>＞]")) line = Regex.Replace(line, @"^[>＞]\s*", "");
                     buf.Length = 0;
-                    buf.Append(JoinLines(prev, raw2));
+                    buf.Append(JoinLines(prev, line));
                 }
                 bufStart = false;
             }
@@ -256,10 +256,9 @@ namespace FormatStudio
                     continue;
                 }
 
-                Match rhm = RefHeading.Match(para);
                 // The 12-character limit (whitespace removed) stops a body sentence that merely
                 // starts with 参考文献 from opening the reference section.
-                if (rhm.Success && Regex.Replace(para, @"\s", "").Length <= 12)
+                if (RefHeading.IsMatch(para) && Regex.Replace(para, @"\s", "").Length <= 12)
                 {
                     // Text is always 参考文献, even for an English heading; anything after the label
                     // is dropped.
@@ -373,8 +372,7 @@ namespace FormatStudio
                     continue;
                 }
 
-                Match bm = Bullet.Match(para);
-                if (bm.Success)
+                if (Bullet.IsMatch(para))
                 {
                     blocks.Add(new Block { Kind = "list", Text = para });
                     continue;

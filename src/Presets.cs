@@ -91,19 +91,19 @@ namespace FormatStudio
             // character, ahead of every rule below them.
             for (int r = 0; r < ScenarioRules.Length; r++)
             {
-                ScenarioRule rl = ScenarioRules[r];
-                for (int w = 0; w < rl.Words.Length; w++)
+                ScenarioRule rule = ScenarioRules[r];
+                for (int w = 0; w < rule.Words.Length; w++)
                 {
                     // Ordinal comparison: no culture rules, and Latin letters in the scenario are
                     // matched case-sensitively.
-                    if (scn.IndexOf(rl.Words[w], StringComparison.Ordinal) >= 0)
+                    if (scn.IndexOf(rule.Words[w], StringComparison.Ordinal) >= 0)
                     {
                         // Resolved through Get, so a rule whose PresetId names no preset ends up
                         // with the first preset while still reporting Matched.
-                        Preset p = Get(rl.PresetId);
+                        Preset p = Get(rule.PresetId);
                         res.Preset = p;
                         res.Matched = true;
-                        res.Reason = "关键词「" + rl.Words[w] + "」→ " + p.Name;
+                        res.Reason = "关键词「" + rule.Words[w] + "」→ " + p.Name;
                         return res;
                     }
                 }

@@ -11,7 +11,7 @@ namespace FormatStudio
     /// </summary>
     internal static class Docx
     {
-        const string Xml = "<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>\r\n";
+        const string XmlDeclaration = "<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>\r\n";
         const string W = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
         const string R = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
         const string Rels = "http://schemas.openxmlformats.org/package/2006/relationships";
@@ -55,7 +55,7 @@ namespace FormatStudio
         {
             using (var writer = new StreamWriter(zip.CreateEntry(name).Open(), new UTF8Encoding(false)))
             {
-                writer.Write(Xml + xml);
+                writer.Write(XmlDeclaration + xml);
             }
         }
 
@@ -108,7 +108,7 @@ namespace FormatStudio
         {
             if (chars > 0)
             {
-                x.AppendFormat(" w:{0}=\"{1}\" w:{0}Chars=\"{2}\"", side, (int)Math.Round(chars * size * 20), (int)Math.Round(chars * 100));
+                x.AppendFormat(" w:{0}=\"{1}\" w:{0}Chars=\"{2}\"", side, Units.Tw(chars * size), (int)Math.Round(chars * 100));
             }
         }
 
